@@ -438,16 +438,13 @@ namespace Block.Model
             // forward past Row2.
             if (_cube.Col1 == _cube.Col2)
             {
-                Block back = GetBlock(_cube.Row1 - 1, _cube.Col1);
-                // Row1 is the back half; it tips back only when that half and the cell behind it
-                // are both unsupported.
-                if (Block.IsNullOrEmpty(back) && Block.IsNullOrEmpty(b1))
+                // Row1 is the back half; it tips back when that half is unsupported.
+                if (Block.IsNullOrEmpty(b1))
                 {
                     _cube.Fall(FallRotation.RotationXBack);
                     return;
                 }
-                Block forward = GetBlock(_cube.Row2 + 1, _cube.Col1);
-                if (Block.IsNullOrEmpty(forward) && Block.IsNullOrEmpty(b2))
+                if (Block.IsNullOrEmpty(b2))
                 {
                     _cube.Fall(FallRotation.RotationX);
                     return;
@@ -457,14 +454,12 @@ namespace Block.Model
             {
                 // Different columns mean the block lies along a row, with Col1 on the left and
                 // Col2 on the right.
-                Block left = GetBlock(_cube.Row1, _cube.Col1 - 1);
-                if (Block.IsNullOrEmpty(left) && Block.IsNullOrEmpty(b1))
+                if (Block.IsNullOrEmpty(b1))
                 {
                     _cube.Fall(FallRotation.RotationZ);
                     return;
                 }
-                Block right = GetBlock(_cube.Row1, _cube.Col2 + 1);
-                if (Block.IsNullOrEmpty(right) && Block.IsNullOrEmpty(b2))
+                if (Block.IsNullOrEmpty(b2))
                 {
                     _cube.Fall(FallRotation.RotationZBack);
                     return;

@@ -5,6 +5,7 @@ namespace Block.Model
     /// </summary>
     public enum MoveState
     {
+        Waiting,
         Moving,
         Done,
     }

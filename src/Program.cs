@@ -1,0 +1,14 @@
+namespace Block
+{
+    public static class Program
+    {
+        static void Main()
+        {
+            using (var game = new Game1())
+            {
+                game.Components.Add(new TouchScreen(game));
+                game.Run();
+            }
+        }
+    }
+}
