@@ -6,14 +6,6 @@ namespace Microsoft.Advertising.Mobile.Xna
 {
     public class DrawableAd
     {
-        public DrawableAd(string adUnitId, Rectangle displayRectangle)
-        {
-            AdUnitId = adUnitId;
-            DisplayRectangle = displayRectangle;
-        }
-
-        public string AdUnitId { get; private set; }
-        public Rectangle DisplayRectangle { get; private set; }
     }
 
     public class AdGameComponent : GameComponent
@@ -32,7 +24,7 @@ namespace Microsoft.Advertising.Mobile.Xna
 
         public DrawableAd CreateAd(string adUnitId, Rectangle displayRectangle)
         {
-            return new DrawableAd(adUnitId, displayRectangle);
+            return new DrawableAd();
         }
     }
 }
