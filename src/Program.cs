@@ -7,6 +7,7 @@ namespace Block
             using (var game = new Game1())
             {
                 game.Components.Add(new TouchScreen(game));
+                game.Components.Add(new BackKey(game));
                 game.Run();
             }
         }

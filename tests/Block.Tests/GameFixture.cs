@@ -36,7 +36,7 @@ namespace Block.Tests
 
             _thread = new Thread(() => { foreach (var work in _work.GetConsumingEnumerable()) work(); });
             _thread.Start();
-            Run(() => { Game = new Game1(); Game.RunOneFrame(); StartScreen = Drive.Screen; });
+            Run(() => { Game = new Game1(); Game.Components.Add(new BackKey(Game)); Game.RunOneFrame(); StartScreen = Drive.Screen; });
         }
 
         public void Run(System.Action test)

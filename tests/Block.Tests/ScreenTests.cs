@@ -1,9 +1,12 @@
+using System.Collections.Generic;
+using System.Reflection;
 using Block.GameItem;
 using Block.Model;
 using Microsoft.Advertising.Mobile.Xna;
 using Microsoft.Devices.Sensors;
 using Microsoft.Phone.Shell;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
 using static Block.Tests.Drive;
@@ -79,12 +82,24 @@ namespace Block.Tests
             });
         }
 
-        static void PressBack()
+        /// <summary>
+        /// Holds Escape for five frames of the game's own loop (165 ms), as SDL's key events do.
+        /// </summary>
+        void PressBack()
         {
-            VirtualGamePad.SetBack(true);
-            Frames(1);
-            VirtualGamePad.SetBack(false);
-            Frames(1);
+            var keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            keys.Add(Keys.Escape);
+            GameFrames(5);
+            keys.Remove(Keys.Escape);
+            GameFrames(1);
+        }
+
+        void GameFrames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                typeof(Game).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Game, new object[] { Time(Frame) });
+            }
         }
 
         [Fact]
