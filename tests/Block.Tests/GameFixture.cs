@@ -152,9 +152,9 @@ namespace Block.Tests
             Find(owner.GetType(), name).SetValue(owner, value);
         }
 
-        public static object Call(object owner, string name)
+        public static object Call(object owner, string name, params object[] arguments)
         {
-            return owner.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, null);
+            return owner.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, arguments);
         }
 
         static FieldInfo Find(Type type, string name)

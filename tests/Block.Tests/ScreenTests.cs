@@ -98,7 +98,7 @@ namespace Block.Tests
         {
             for (int i = 0; i < count; i++)
             {
-                typeof(Game).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Game, new object[] { Time(Frame) });
+                Call(Game, "Update", Time(Frame));
             }
         }
 
