@@ -11,6 +11,7 @@ namespace Block.GameItem
         Button _chooseLevelButton;
         Button _exitButton;
         SpriteFont _font;
+        bool _backWasPressed;
 
         public MainMenu(Game1 game)
             : base(game)
@@ -34,12 +35,21 @@ namespace Block.GameItem
             Game.SpriteBatch.End();
         }
 
+        public override void OnStart()
+        {
+            // A Back press still held from the screen that opened the menu is not a new press.
+            _backWasPressed = GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed;
+            base.OnStart();
+        }
+
         public override void Update(GameTime gameTime)
         {
             // On the phone the hardware Back key reports as the Back button of player one's
-            // gamepad; pressing it from the menu quits.
-            if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed)
+            // gamepad; a new press of it from the menu quits.
+            bool backPressed = GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed;
+            if (backPressed && !_backWasPressed)
                 Game.Exit();
+            _backWasPressed = backPressed;
 
             var touches = TouchPanel.GetState();
             if (touches.Count > 0)

@@ -185,8 +185,9 @@ namespace Block.Model
                 pass.Apply();
                 _device.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
             }
-            // The needle pass turned lighting off; it is switched back on here so the effect is
-            // usable by the next block.
+            // The needle pass turned lighting off and vertex colours on; both are switched back
+            // here so the effect is usable by the next block.
+            effect.VertexColorEnabled = false;
             effect.EnableDefaultLighting();
 
             effect.World = world;

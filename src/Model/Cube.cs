@@ -64,9 +64,7 @@ namespace Block.Model
         public void RotateY(float y)
         {
             _rotation.Y += y;
-            // Builds a Z rotation from the Y argument, so RotateY and RotateZ turn the mesh about
-            // the same axis.
-            RotationMatrix *= Matrix.CreateRotationZ(y);
+            RotationMatrix *= Matrix.CreateRotationY(y);
         }
 
         public void RotateZ(float z)

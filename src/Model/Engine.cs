@@ -103,8 +103,7 @@ namespace Block.Model
             _origineY = -(_rowCount >> 1);
 
             _blocks = new Block[_rowCount, _columnCount];
-            // Switches are not cleared here, so running a second level adds its switches to the
-            // ones already in the list.
+            _switches.Clear();
             _chronos.Clear();
             _fragiles.Clear();
 
@@ -381,6 +380,8 @@ namespace Block.Model
             _cube.Col2 = _cube.Col1 = _startColumn;
             _cube.Row2 = _cube.Row1 = _startRow;
             _cube.Reset();
+            // Hide and show animations still running belong to the play that ended.
+            _updaters.Clear();
 
             foreach (Block block in _blocks)
             {
@@ -498,8 +499,8 @@ namespace Block.Model
         /// </summary>
         public void Render()
         {
-            // A new effect and projection are built on each call; the aspect ratio follows the
-            // current viewport.
+            // A new effect and projection are built on each call, and the effect is disposed at its
+            // end; the aspect ratio follows the current viewport.
             BasicEffect basicEffect = new BasicEffect(_game.GraphicsDevice);
             float ratio = MathHelper.ToRadians(45);
             basicEffect.Projection = Matrix.CreatePerspectiveFieldOfView(ratio, (float)_game.GraphicsDevice.Viewport.Width / _game.GraphicsDevice.Viewport.Height, 1F, 100F);
@@ -515,6 +516,7 @@ namespace Block.Model
                     block.Render(basicEffect);
                 }
             }
+            basicEffect.Dispose();
         }
 
         internal void MoveCube(MoveDirection moveDirection)

@@ -51,9 +51,7 @@ namespace Block.Model
             var backNormal = new Vector3(0f, 0f, -1f);
             var topNormal = new Vector3(0f, 1f, 0f);
             var bottomNormal = new Vector3(0f, -1f, 0f);
-            // This normal is 0.2 long, not unit length, so lighting on the left face comes out
-            // darker than on the others.
-            var leftNormal = new Vector3(-.2f, 0, 0);
+            var leftNormal = new Vector3(-1, 0, 0);
             var rightNormal = new Vector3(1, 0, 0);
 
             var topLeft = new Vector2(0, 0);

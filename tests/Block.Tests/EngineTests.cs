@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Block.Level;
 using Block.Model;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 using static Block.Tests.Drive;
 
@@ -223,6 +224,11 @@ namespace Block.Tests
                 var updaters = Field<List<IUpdater>>(engine, "_updaters");
                 Roll(engine, "B");
                 Assert.Equal(ChronoBlock.ClockState.Running, clock.State);
+                using (var effect = new BasicEffect(_fixture.Game.GraphicsDevice))
+                {
+                    clock.Render(effect);
+                    Assert.False(effect.VertexColorEnabled);
+                }
 
                 Frames(engine, 21, TimeSpan.FromSeconds(1));
                 Assert.Equal(ChronoBlock.ClockState.Running, clock.State);
@@ -270,6 +276,16 @@ namespace Block.Tests
                 Assert.False(bridge.IsVisible);
                 Assert.Equal(ChronoBlock.ClockState.Stop, chrono.State);
                 Assert.Equal(0f, chrono.NeedleAngle);
+
+                // A reset while the bridge fades in stops the fade.
+                Roll(engine, "L");
+                engine.MoveCube(MoveDirection.Left);
+                Frames(engine, 13);
+                Assert.True(bridge.IsVisible && bridge.IsEmpty);
+                engine.ResetLevel();
+                Frames(engine, 20);
+                Assert.True(bridge.IsEmpty);
+                Assert.False(bridge.IsVisible);
             });
         }
 

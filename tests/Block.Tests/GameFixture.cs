@@ -26,6 +26,7 @@ namespace Block.Tests
 
         public Game1 Game;
         public GameItemBase StartScreen;
+        public BackKey BackKey;
 
         public GameFixture()
         {
@@ -36,7 +37,7 @@ namespace Block.Tests
 
             _thread = new Thread(() => { foreach (var work in _work.GetConsumingEnumerable()) work(); });
             _thread.Start();
-            Run(() => { Game = new Game1(); Game.Components.Add(new BackKey(Game)); Game.RunOneFrame(); StartScreen = Drive.Screen; });
+            Run(() => { Game = new Game1(); Game.Components.Add(BackKey = new BackKey(Game)); Game.RunOneFrame(); StartScreen = Drive.Screen; });
         }
 
         public void Run(System.Action test)

@@ -1,5 +1,8 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using Block.GameItem;
 using Block.Model;
 using Microsoft.Advertising.Mobile.Xna;
@@ -51,7 +54,7 @@ namespace Block.Tests
                 Assert.Equal(new Rectangle(0, 0, 800, 480), Game.GraphicsDevice.Viewport.Bounds);
 
                 ToMenu();
-                GameManager.Current.Draw(Time(Frame));
+                Call(Game, "Draw", Time(Frame));
                 var pixels = new Color[800 * 480];
                 Game.GraphicsDevice.GetBackBufferData(pixels);
                 Color button = pixels[120 * 800 + 310];
@@ -75,6 +78,15 @@ namespace Block.Tests
                 PressBack();
                 Assert.IsType<MainMenu>(Screen);
 
+                // A pad's Back reads as pressed for as long as it is held: the selector goes back
+                // to the menu, and the menu waits for a new press.
+                Game.ChooseLevel();
+                HoldPadBack(1);
+                GameFrames(5);
+                HoldPadBack(0);
+                GameFrames(1);
+                Assert.IsType<MainMenu>(Screen);
+
                 Assert.False(Field<bool>(Game, "_shouldExit"));
                 PressBack();
                 Assert.True(Field<bool>(Game, "_shouldExit"));
@@ -92,6 +104,22 @@ namespace Block.Tests
             GameFrames(5);
             keys.Remove(Keys.Escape);
             GameFrames(1);
+        }
+
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        delegate int SetVirtualButton(IntPtr joystick, int button, byte value);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        delegate void JoystickUpdate();
+
+        /// <summary>
+        /// Sets the Back button of the stand-in's pad, through the SDL functions it calls.
+        /// </summary>
+        void HoldPadBack(byte value)
+        {
+            MethodInfo export = typeof(BackKey).GetMethod("Export", BindingFlags.Static | BindingFlags.NonPublic);
+            var setButton = (SetVirtualButton)export.MakeGenericMethod(typeof(SetVirtualButton)).Invoke(null, new object[] { "SDL_JoystickSetVirtualButton" });
+            setButton(Field<IntPtr>(_fixture.BackKey, "_joystick"), 4, value);
+            ((JoystickUpdate)export.MakeGenericMethod(typeof(JoystickUpdate)).Invoke(null, new object[] { "SDL_JoystickUpdate" }))();
         }
 
         void GameFrames(int count)
@@ -113,6 +141,12 @@ namespace Block.Tests
                 Assert.Equal(0, play.LevelIndex);
                 Cube cube = Cube(Field<Engine>(play, "_engine"));
                 Assert.Equal(new[] { 5, 6, 5, 6 }, new[] { cube.Row1, cube.Col1, cube.Row2, cube.Col2 });
+
+                // Drawing the board leaves no graphics resource behind.
+                GameManager.Current.Draw(Time(Frame));
+                int resources = Field<IList>(Game.GraphicsDevice, "_resources").Count;
+                GameManager.Current.Draw(Time(Frame));
+                Assert.Equal(resources, Field<IList>(Game.GraphicsDevice, "_resources").Count);
             });
         }
 
