@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using Block.GameItem;
 using Block.Model;
 using Microsoft.Advertising.Mobile.Xna;
@@ -106,20 +105,20 @@ namespace Block.Tests
             GameFrames(1);
         }
 
-        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        delegate int SetVirtualButton(IntPtr joystick, int button, byte value);
-        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        delegate void JoystickUpdate();
-
         /// <summary>
-        /// Sets the Back button of the stand-in's pad, through the SDL functions it calls.
+        /// Sets the Back button of the stand-in's pad, through its own SDL calls.
         /// </summary>
         void HoldPadBack(byte value)
         {
-            MethodInfo export = typeof(BackKey).GetMethod("Export", BindingFlags.Static | BindingFlags.NonPublic);
-            var setButton = (SetVirtualButton)export.MakeGenericMethod(typeof(SetVirtualButton)).Invoke(null, new object[] { "SDL_JoystickSetVirtualButton" });
-            setButton(Field<IntPtr>(_fixture.BackKey, "_joystick"), 4, value);
-            ((JoystickUpdate)export.MakeGenericMethod(typeof(JoystickUpdate)).Invoke(null, new object[] { "SDL_JoystickUpdate" }))();
+            SdlCall("SetVirtualButton", "SDL_JoystickSetVirtualButton", Field<IntPtr>(_fixture.BackKey, "_joystick"), Field<int>(_fixture.BackKey, "BackButton"), value);
+            SdlCall("JoystickUpdate", "SDL_JoystickUpdate");
+        }
+
+        static void SdlCall(string delegateType, string name, params object[] arguments)
+        {
+            MethodInfo export = typeof(BackKey).GetMethod("Export", BindingFlags.Static | BindingFlags.NonPublic)
+                .MakeGenericMethod(typeof(BackKey).GetNestedType(delegateType, BindingFlags.NonPublic));
+            ((Delegate)export.Invoke(null, new object[] { name })).DynamicInvoke(arguments);
         }
 
         void GameFrames(int count)
