@@ -16,18 +16,18 @@ namespace Block
         Vector2 _textOrigin = Vector2.Zero;
         #endregion
 
-        public Button(SpriteBatch spirteBatch, Texture2D image, Vector2 position)
+        public Button(SpriteBatch spriteBatch, Texture2D image, Vector2 position)
         {
             _texture = image;
-            _spriteBatch = spirteBatch;
+            _spriteBatch = spriteBatch;
             // The position passed in is the centre; the stored one is the top-left corner used for
             // drawing.
             _position.X = position.X - _texture.Width / 2f;
             _position.Y = position.Y - _texture.Height / 2f;
         }
 
-        public Button(SpriteBatch spirteBatch, Texture2D image, Vector2 position, string text, SpriteFont font)
-            : this(spirteBatch, image, position)
+        public Button(SpriteBatch spriteBatch, Texture2D image, Vector2 position, string text, SpriteFont font)
+            : this(spriteBatch, image, position)
         {
             _font = font;
             _text = text;

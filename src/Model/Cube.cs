@@ -31,7 +31,7 @@ namespace Block.Model
         /// Holds only the partial rotation of a roll in progress; CubeMove sets it back to identity
         /// once the roll ends.
         /// </summary>
-        public Matrix TransitionMaxtrix = Matrix.Identity;
+        public Matrix TransitionMatrix = Matrix.Identity;
         public Matrix RotationMatrix = Matrix.Identity;
         private CubeState _state = CubeState.Waiting ;
 
@@ -190,7 +190,7 @@ namespace Block.Model
             effect.Alpha = 1.0f;
             // Order matters: the settled rotation comes first, then the partial tip around an
             // edge, then the move to board position.
-            effect.World = RotationMatrix * TransitionMaxtrix * Matrix.CreateTranslation(Position);
+            effect.World = RotationMatrix * TransitionMatrix * Matrix.CreateTranslation(Position);
 
             //Draw Sides
             effect.Texture = _texture;
@@ -270,7 +270,7 @@ namespace Block.Model
         }
 
         /// <summary>
-        /// Resets rotation, state and move tables. Position, TransitionMaxtrix, the cell indices
+        /// Resets rotation, state and move tables. Position, TransitionMatrix, the cell indices
         /// and any running updater are left unchanged.
         /// </summary>
         internal void Reset()

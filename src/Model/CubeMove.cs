@@ -42,7 +42,7 @@ namespace Block.Model
             _transitionRotation = _moveInfo.Rotation * _transitionAngle;
             // Moves the pivot edge (Side) to the origin, rotates there, then moves it back, so the
             // block turns about that edge and not its centre.
-            _objectsToUpdate.TransitionMaxtrix = 
+            _objectsToUpdate.TransitionMatrix = 
                 Matrix.CreateTranslation(_moveInfo.Side) *
                 Matrix.CreateRotationX(_transitionRotation.X) * 
                 Matrix.CreateRotationY(_transitionRotation.Y) *
@@ -53,7 +53,7 @@ namespace Block.Model
             {
                 // The partial transform is cleared at the same time as Position and RotationMatrix
                 // take the full move, so the block does not jump for a frame.
-                _objectsToUpdate.TransitionMaxtrix = Matrix.Identity;
+                _objectsToUpdate.TransitionMatrix = Matrix.Identity;
                 _objectsToUpdate.Position +=  _moveInfo.DeltaPosition;
 
                 _objectsToUpdate.RotateX(_transitionRotation.X);

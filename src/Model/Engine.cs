@@ -109,11 +109,11 @@ namespace Block.Model
 
             for (int row = 0; row < level.Rows.Length; row++)
             {
-                string sb = level.Rows[row];
-                for (int col = 0; col < sb.Length; col++)
+                string line = level.Rows[row];
+                for (int col = 0; col < line.Length; col++)
                 {
                     Block block = null;
-                    char id = sb[col];
+                    char id = line[col];
                     // Characters without a definition leave the cell null, which acts as empty
                     // space.
                     if (level.Definitions.ContainsKey(id))
@@ -502,8 +502,8 @@ namespace Block.Model
             // A new effect and projection are built on each call, and the effect is disposed at its
             // end; the aspect ratio follows the current viewport.
             BasicEffect basicEffect = new BasicEffect(_game.GraphicsDevice);
-            float ratio = MathHelper.ToRadians(45);
-            basicEffect.Projection = Matrix.CreatePerspectiveFieldOfView(ratio, (float)_game.GraphicsDevice.Viewport.Width / _game.GraphicsDevice.Viewport.Height, 1F, 100F);
+            float fieldOfView = MathHelper.ToRadians(45);
+            basicEffect.Projection = Matrix.CreatePerspectiveFieldOfView(fieldOfView, (float)_game.GraphicsDevice.Viewport.Width / _game.GraphicsDevice.Viewport.Height, 1F, 100F);
             basicEffect.View = _camera.ViewMatrix;
             basicEffect.EnableDefaultLighting();
 

@@ -16,7 +16,7 @@ namespace Block.Model
 
         Updater<FragileBlock> _updater;
 
-        Matrix _oscilationMatrix = Matrix.Identity;
+        Matrix _oscillationMatrix = Matrix.Identity;
 
         public FragileBlock(Game1 game, char id)
             : base(game, id)
@@ -136,7 +136,7 @@ namespace Block.Model
             effect.Alpha = Alpha;
             // Multiplies onto the caller's world matrix, unlike Cube, so any board transform
             // already in the effect applies here as well.
-            effect.World *= Matrix.CreateTranslation(Position) * _oscilationMatrix;
+            effect.World *= Matrix.CreateTranslation(Position) * _oscillationMatrix;
 
             effect.TextureEnabled = true;
             effect.LightingEnabled = true;
