@@ -196,16 +196,15 @@ namespace Block.Model
 
         public override void Update(GameTime gameTime)
         {
-            var state = State;
             // Only a running clock advances; a stopped or triggered one keeps its needle where it
             // is.
-            if( state != ClockState.Running )
+            if( State != ClockState.Running )
                 return;
 
             // A full turn of 2π is spread over _time ms: with _time = 4000 and a 16 ms frame the
             // needle turns about 0.025 rad.
-            NeedleAngle += (float)(2 * Math.PI) / _time * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
-            if (NeedleAngle > (float)(2 * Math.PI))
+            NeedleAngle += MathHelper.TwoPi / _time * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
+            if (NeedleAngle > MathHelper.TwoPi)
             {
                 // After one turn the needle resets and the clock moves to Triggered, which stops
                 // further updates, so it fires only once.
